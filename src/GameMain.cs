@@ -7,13 +7,9 @@ using ZXing.QrCode;
 using static Constant;
 using System.Linq;
 using System;
-using static Constant.TwitterState;
 using static GameData;
-using static PlayerSideData;
 using System.Security.Cryptography;
 using Random = UnityEngine.Random;
-using TDAnalyticsAPI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.SceneManagement;
 using Spine.Unity;
 using UnityEngine.Events;
@@ -226,6 +222,7 @@ public class GameMain : MonoBehaviour
         }
         preLoadChick();
         GetChick(5);
+        ShowEggSwayAnima();
     }
 
     public void ParseItemJson(string itemsJson)
@@ -499,10 +496,9 @@ public class GameMain : MonoBehaviour
         {
             if (ripeEggList.Count > 0)
             {
-                // Random.Range with ints excludes the upper bound, so with this call the last ripe
-                // egg is never picked. With one egg, Range(0, 0) returns 0. The delayed call
-                // repeats every five seconds forever.
-                Constant.StartSwayAnimation(ripeEggList[UnityEngine.Random.Range(0, ripeEggList.Count - 1)].effect1);
+                // Random.Range with ints excludes the upper bound, so any ripe egg may be picked.
+                // The delayed call repeats every five seconds forever.
+                Constant.StartSwayAnimation(ripeEggList[UnityEngine.Random.Range(0, ripeEggList.Count)].effect1);
             }
         }).setRepeat(-1);
     }
@@ -634,10 +630,18 @@ public class GameMain : MonoBehaviour
     /// <param name="value"></param>
     public void SetSliderValue(float value)
     {
+        energySlider.value = value;
     }
 
     public void EnergySliderRun(float addValue, float animaTime)
     {
+        // animaTime 为 0 时立即加上
+        if (animaTime == 0)
+        {
+            energySlider.value += addValue;
+            return;
+        }
+        LeanTween.value(energySlider.gameObject, (v) => { energySlider.value = v; }, energySlider.value, energySlider.value + addValue, animaTime);
     }
 
     private void LoadClientConfig()
@@ -770,9 +774,8 @@ public class GameMain : MonoBehaviour
 
     private void TimeDown()
     {
-        // GetIndex returns 0 when no egg is ripe, so the countdown pauses. A ripe egg at slot 0
-        // also returns 0 and pauses it.
-        if (GetIndex() == 0) return;
+        // GetIndex returns -1 when no egg is ripe, so the countdown pauses.
+        if (GetIndex() == -1) return;
         noticeTime--;
         notiveIsPlay = false;
         // Fires only on the exact step to zero. The count then goes negative and does not fire
@@ -831,7 +834,7 @@ public class GameMain : MonoBehaviour
     /// </summary>
     private int GetIndex()
     {
-        int index = 0;
+        int index = -1;
 
         List<GameData.EggItem> eggs = new List<GameData.EggItem>();
 

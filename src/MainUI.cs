@@ -182,6 +182,7 @@ public class MainUI : MonoBehaviour
         // Listeners are added here and removed in OnDisable so a hidden screen receives no events.
         EventBus.GetInstance().AddListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().AddListener("--reset-redpacket-time--", SetBubble);
+        EventBus.GetInstance().AddListener("--refresh-money-count--", RefreshRedpacketText);
         if (gameData != null)
         {
             redpacketText.text = gameData.config.total_packet.ToString();
@@ -204,6 +205,7 @@ public class MainUI : MonoBehaviour
         }
         EventBus.GetInstance().RemoveListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().RemoveListener("--reset-redpacket-time--", SetBubble);
+        EventBus.GetInstance().RemoveListener("--refresh-money-count--", RefreshRedpacketText);
         GameMain.GetInstance().HideGuideHand();
     }
 
@@ -797,8 +799,8 @@ public class MainUI : MonoBehaviour
             if (bubbleArr.Length != 0)
             {
                 // A random bubble sways every 2.5 seconds; the int Range excludes its upper bound,
-                // so the last slot is never chosen.
-                Constant.StartSwayAnimation(bubbleArr[UnityEngine.Random.Range(0, bubbleArr.Length-1)].gameObject);
+                // so any slot may be chosen.
+                Constant.StartSwayAnimation(bubbleArr[UnityEngine.Random.Range(0, bubbleArr.Length)].gameObject);
             }
         }).setRepeat(-1);
 

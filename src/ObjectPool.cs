@@ -61,7 +61,7 @@ public class ObjectPool : MonoBehaviour
         return obj; ;
     }
     //释放性能 回收
-    public void PutObject(GameObject go, float t)
+    public void PutObject(GameObject go, float t = 0)
     {
         // The queue must already exist from GetObject or Preload, otherwise the lookup throws. The
         // delay t applies only to objects destroyed because the pool is full.

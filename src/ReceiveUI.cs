@@ -253,11 +253,19 @@ public class ReceiveUI : MonoBehaviour
 
     private string GetRewardName(JSONObject rewardJson)
     {
-        return "";
+        return rewardJson.keys[0];
     }
 
     private ReceiveType GetRewardType(string rewardName)
     {
+        switch (rewardName)
+        {
+            case "sunlight": return ReceiveType.Sunlight;
+            case "drip": return ReceiveType.Drip;
+            case "fruit": return ReceiveType.Fruit;
+            case "coin": return ReceiveType.Coin;
+            case "barrel": return ReceiveType.Barrel;
+        }
         throw new Exception(string.Format("Unsupported reward type."));
     }
 

@@ -1,0 +1,6 @@
+public class TaskInfo
+{
+    public string taskTitle;
+    public int reward;
+    public int taskState;
+}
