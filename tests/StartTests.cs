@@ -1,20 +1,116 @@
+using System;
+using System.Linq;
 using Play;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests
 {
     [Fact]
-    public void Start_ShowsPacketTotalAndLayProgressAfterLoading()
+    public void Start_LoadsUserConfigAndEggsThenClosesLoading()
     {
-        var game = new TestGame(agreed: false);
+        new TestGame(agreed: false);
         string screen = Program.Show();
         Assert.Contains("redpacketText: 1200", screen);
         Assert.Contains("layProgressText: 80%", screen);
         Assert.False(TestGame.Shown("loadingUI"));
         Assert.True(TestGame.Shown("protectionGuidelinesUI"));
-        UnityEngine.Transform chicks = TestGame.Find("chickParent").transform;
-        int shown = 0;
-        for (int i = 0; i < chicks.childCount; i++) if (chicks.GetChild(i).gameObject.activeSelf) shown++;
-        Assert.Equal(5, shown);
+        Transform chicks = TestGame.Find("chickParent").transform;
+        Assert.Equal(5, Enumerable.Range(0, chicks.childCount).Count(i => chicks.GetChild(i).gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void NewPlayer_GuideLeadsFromAccelerateToLaidEggsAndTheRedPacket()
+    {
+        var game = new TestGame(g => g.Server["tutorial_done"] = false);
+        Assert.True(TestGame.Shown("accelerateVideoGuideBtn"));
+        Assert.True(TestGame.Shown("accGuideBtn"));
+        Assert.Equal("0", TestGame.Text("redpacketText"));
+        TestGame.Tap("accelerateBtn", 16);
+        TestGame.Run(2);
+        Assert.True(TestGame.Shown("egg0"));
+        Assert.False(TestGame.Shown("accelerateVideoGuideBtn"));
+        Assert.True(TestGame.Shown("redPacketSureGuideBtn"));
+        Assert.Equal("x 100", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        TestGame.Tap("receiveCompleteUI/sureBtn");
+        Assert.True(GameMain.GetInstance().isCompleteNoviceGuide);
+        Assert.False(TestGame.Shown("redPacketSureGuideBtn"));
+        Assert.False(TestGame.Shown("accGuideBtn"));
+    }
+
+    [Fact]
+    public void Guidelines_OpenPolicyAndAgreementAndStoreConsent()
+    {
+        new TestGame(agreed: false);
+        TestGame.Tap("privacyPolicyBtn");
+        Assert.StartsWith("疯狂小鸡隐私政策", TestGame.Text("infoText"));
+        TestGame.Tap("closeBtns");
+        Assert.False(TestGame.Shown("privacyPolicyUI"));
+        TestGame.Tap("userAgreementBtn");
+        Assert.True(TestGame.Shown("userAgreementUI"));
+        TestGame.Tap("exitBtn");
+        Assert.False(TestGame.Shown("protectionGuidelinesUI"));
+        Assert.Equal(0, PlayerPrefs.GetInt("isProtocolOK"));
+        GameCtrl.GetInstance().OpenProtectionGuidelinesUI();
+        TestGame.Tap("okBtn");
+        Assert.False(TestGame.Shown("protectionGuidelinesUI"));
+        Assert.Equal(1, PlayerPrefs.GetInt("isProtocolOK"));
+    }
+
+    [Fact]
+    public void Back_TwiceWithinTwoSecondsQuits()
+    {
+        new TestGame();
+        bool quit = false;
+        Action onQuit = () => quit = true;
+        Application.quitting += onQuit;
+        try
+        {
+            Input.touchCount = 2;
+            Input.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Input.touchCount = 0;
+            Assert.False(TestGame.Shown("toast"));
+            Input.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Assert.Equal("再次点击后退键退出游戏!", TestGame.Text("toast"));
+            TestGame.Run(2.5f);
+            Input.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Assert.False(quit);
+            Input.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Assert.True(quit);
+        }
+        finally
+        {
+            Application.quitting -= onQuit;
+        }
+    }
+
+    [Fact]
+    public void WeChatLogin_ReloadsTheSceneOnce()
+    {
+        new TestGame();
+        GameMain first = GameMain.GetInstance();
+        MySentManager.GetInstance().LoginWX();
+        TestGame.Run(3);
+        Assert.NotSame(first, GameMain.GetInstance());
+        GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
+        Assert.Single(roots, r => r.name == "MainCanvas");
+        Assert.Single(roots, r => r.name == "AudioCtrl");
+        Assert.Contains("redpacketText: 1200", Program.Show());
+    }
+
+    [Fact]
+    public void BadToken_ConfigRefusalShowsToastAndReloads()
+    {
+        new TestGame(g => g.shell.settings.user["token"] = "stale", wait: 0);
+        Engine.Step();
+        Assert.Equal("网络不好，请重新进入", TestGame.Text("toast"));
+        GameMain first = GameMain.GetInstance();
+        Engine.Step();
+        Assert.NotSame(first, GameMain.GetInstance());
     }
 }

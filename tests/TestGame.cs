@@ -50,11 +50,12 @@ public class TestGame
     public static bool Shown(string path) => Program.Find(path).activeInHierarchy;
     public static void Run(float seconds) => Engine.Run(seconds);
 
-    /// <summary>Taps as a player does, then lets the click interval pass.</summary>
+    /// <summary>Taps as a player does: on a later frame, then lets the click interval pass.</summary>
     public static void Tap(string path, int times = 1)
     {
         for (int i = 0; i < times; i++)
         {
+            Engine.Step();
             Assert.Null(Program.Click(path));
             Engine.Run(0.15f);
         }

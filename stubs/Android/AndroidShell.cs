@@ -5,6 +5,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -20,6 +22,7 @@ public class AndroidShell
         public JsonObject config;
     }
 
+    private static readonly JsonSerializerOptions printOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     public readonly Settings settings;
     public readonly GameServer server;
     /// <summary>Every call, as printed.</summary>
@@ -40,10 +43,10 @@ public class AndroidShell
 
     public void postMessage(string message)
     {
-        JsonObject jo = JsonNode.Parse(message).AsObject();
+        JsonObject jo = Read(JsonDocument.Parse(message).RootElement).AsObject();
         string action = (string)jo["action_name"], handler = (string)jo["handler"];
         JsonObject p = jo["params_data"]?.AsObject();
-        Print(action, (string)jo["route_path"] ?? "", p?.ToJsonString() ?? "");
+        Print(action, (string)jo["route_path"] ?? "", p?.ToJsonString(printOptions) ?? "");
         var reply = new JsonObject { ["handler"] = handler };
         switch (action)
         {
@@ -75,6 +78,14 @@ public class AndroidShell
         }
         if (handler != null) Engine.UnitySendMessage("SentManager", "OnMessageReceive", reply.ToJsonString());
     }
+
+    /// <summary>As Android's JSON reader: a repeated field keeps its last value.</summary>
+    private static JsonNode Read(JsonElement e) => e.ValueKind switch
+    {
+        JsonValueKind.Object => new JsonObject(e.EnumerateObject().GroupBy(p => p.Name).Select(g => KeyValuePair.Create(g.Key, Read(g.Last().Value)))),
+        JsonValueKind.Array => new JsonArray(e.EnumerateArray().Select(Read).ToArray()),
+        _ => JsonValue.Create(e.Clone()),
+    };
 
     public double getNextVideoEcpm() { Print("getNextVideoEcpm"); return settings.next_ecpm; }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: in memory for one run, seeded from a JSON file (server.json).
 // It answers {code, msg, data} on the routes the game posts, computing from what it is sent.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -23,8 +24,8 @@ public class GameServer
     private JsonObject Egg => state["egg"].AsObject();
     private JsonObject Config(string name) => state["game_config"][name].AsObject();
 
-    private static int Int(JsonNode node) =>
-        node is JsonValue v && v.TryGetValue(out string s) ? int.Parse(s) : (int)Math.Round(node.GetValue<double>());
+    private static double Num(JsonNode node) => double.Parse(node.ToString(), CultureInfo.InvariantCulture);
+    private static int Int(JsonNode node) => (int)Math.Round(Num(node));
 
     /// <summary>One request; token is the one the shell sends with every call.</summary>
     public JsonObject Handle(string route, JsonObject p, string token)
@@ -84,19 +85,16 @@ public class GameServer
     {
         int times = Int(p["accelerate_times"]);
         AddPacket(Int(p["red_packet"]));
-        if (times > 0)
+        Egg["egg_accelerate_used_times"] = Int(Egg["egg_accelerate_used_times"]) + 1;
+        if (times > 0 && !(bool)Egg["is_layed"])
         {
-            Egg["egg_accelerate_used_times"] = Int(Egg["egg_accelerate_used_times"]) + 1;
-            if (!(bool)Egg["is_layed"])
+            int left = Math.Max(0, Int(Egg["egg_now_grow_time"]) - times);
+            Egg["egg_now_grow_time"] = left;
+            if (left == 0)
             {
-                int left = Math.Max(0, Int(Egg["egg_now_grow_time"]) - times);
-                Egg["egg_now_grow_time"] = left;
-                if (left == 0)
-                {
-                    Egg["is_layed"] = true;
-                    JsonArray lay = state["lay"].AsArray();
-                    foreach (JsonNode egg in Egg["eggs"].AsArray()) egg["egg_type"] = lay[Int(egg["pos"]) % lay.Count].DeepClone();
-                }
+                Egg["is_layed"] = true;
+                JsonArray lay = state["lay"].AsArray();
+                foreach (JsonNode egg in Egg["eggs"].AsArray()) egg["egg_type"] = lay[Int(egg["pos"]) % lay.Count].DeepClone();
             }
         }
         return new JsonObject { ["game"] = Egg.DeepClone() };
@@ -123,8 +121,8 @@ public class GameServer
         JsonObject ecpm = Config("ecpm_config");
         ecpm["used_times"] = Int(ecpm["used_times"]) + 1;
         Config("sign_config")["ad_count"] = Int(Config("sign_config")["ad_count"]) + 1;
-        double view = p["ecpm"]?.GetValue<double>() ?? 0;
-        return new JsonObject { ["reward"] = (int)Math.Round(view * state["ecpm_reward_rate"].GetValue<double>()) };
+        double view = p["ecpm"] == null ? 0 : Num(p["ecpm"]);
+        return new JsonObject { ["reward"] = (int)Math.Round(view * Num(state["ecpm_reward_rate"])) };
     }
 
     /// <summary>Sells the egg at pos: the slot empties and its price (or the ad's cost) is paid.</summary>

@@ -1,0 +1,210 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RewardTests
+{
+    private static JSONObject Pos(string pos)
+    {
+        var jo = new JSONObject();
+        jo.AddField("pos", pos);
+        return jo;
+    }
+
+    [Fact]
+    public void OnlineReward_PlaysAdClaimsPacketAndCoolsDown()
+    {
+        var game = new TestGame();
+        TestGame.Tap("onLineRewardBtn");
+        Assert.Equal("x 60", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        Assert.Equal(1260, (int)game.Egg["total_packet"]);
+        Assert.Equal(1, game.Data.gameConfig.online_config.used_times);
+        Assert.True(TestGame.Shown("onlineRewardIntervalMask"));
+        TestGame.Run(90);
+        Assert.False(TestGame.Shown("onlineRewardIntervalMask"));
+    }
+
+    [Fact]
+    public void OnlineReward_AtTheDailyLimitShowsToastAndPlaysNoAd()
+    {
+        var game = new TestGame(g => g.Config["online_config"]["used_times"] = 5);
+        TestGame.Tap("onLineRewardBtn");
+        Assert.Equal("在线奖励今日已领取完毕！", TestGame.Text("toast"));
+        Assert.Equal(0, game.Calls("showReward"));
+    }
+
+    [Fact]
+    public void ADVideo_DailyCapAndLowEcpmCoolDownRefuseTheAd()
+    {
+        var game = new TestGame(g => g.Config["ecpm_config"]["used_times"] = 30);
+        string failed = null;
+        MySentManager.GetInstance().ADVideo(Pos("sign"), null, e => failed = e);
+        Assert.Equal("视频观看已达上限，请明天再播！", failed);
+        game.Data.gameConfig.ecpm_config.used_times = 10;
+        game.shell.settings.next_ecpm = 12;
+        MySentManager.GetInstance().ADVideo(Pos("sign"), null, e => failed = e);
+        Assert.Equal("视频未看", failed);
+        Assert.Equal("广告播放过于频繁，请稍后5s后再试", TestGame.Text("toast"));
+        TestGame.Run(2);
+        failed = null;
+        MySentManager.GetInstance().ADVideo(Pos("sign"), null, e => failed = e);
+        Assert.Equal("视频未看", failed);
+        TestGame.Run(4);
+        MySentManager.GetInstance().ADVideo(Pos("sign"));
+        TestGame.Run(0.1f);
+        Assert.Equal(1, game.Calls("showReward"));
+        Assert.Equal(11, game.Data.gameConfig.ecpm_config.used_times);
+    }
+
+    [Fact]
+    public void ADVideo_CompletedViewIsReportedUnlessSpecialAndFullScreenAdCompletes()
+    {
+        var game = new TestGame();
+        JSONObject result = null;
+        MySentManager.GetInstance().ADVideo(Pos("sign"), r => result = r);
+        TestGame.Run(0.1f);
+        Assert.Equal(60, result["reward"].ToInt());
+        Assert.Equal(1, (int)game.Config["ecpm_config"]["used_times"]);
+        MySentManager.GetInstance().ADVideo(Pos("bubble"), r => result = r);
+        TestGame.Run(0.1f);
+        Assert.False(result.HasField("reward"));
+        Assert.Equal(1, (int)game.Config["ecpm_config"]["used_times"]);
+        Assert.Equal(2, game.Data.gameConfig.ecpm_config.used_times);
+        game.shell.settings.video_complete = false;
+        string failed = null;
+        MySentManager.GetInstance().ADVideo(Pos("sign"), null, e => failed = e);
+        MySentManager.GetInstance().ShowFullVideoAd(Pos("splash"), null, e => failed += "|" + e);
+        TestGame.Run(0.1f);
+        Assert.Equal("视频未看完|全屏视频广告未看完", failed);
+        game.shell.settings.video_complete = true;
+        bool watched = false;
+        MySentManager.GetInstance().ShowFullVideoAd(Pos("splash"), () => watched = true);
+        TestGame.Run(0.1f);
+        Assert.True(watched);
+    }
+
+    [Fact]
+    public void ReceiveComplete_SpecialLayoutThenConfirmAddsWithACountUp()
+    {
+        var game = new TestGame();
+        game.Ctrl.OpenReceiveCompleteUI("150", true);
+        Assert.Equal("x 100", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        Assert.Equal("50", TestGame.Text("extraText"));
+        Engine.Step();
+        Assert.Null(Play.Program.Click("receiveCompleteUI/sureBtn"));
+        Assert.False(TestGame.Shown("receiveCompleteUI"));
+        Assert.Equal(1350, game.Data.config.total_packet);
+        Assert.Equal("1200", TestGame.Text("redpacketText"));
+        TestGame.Run(1.3f);
+        int mid = int.Parse(TestGame.Text("redpacketText"));
+        Assert.InRange(mid, 1201, 1349);
+        TestGame.Run(1);
+        Assert.Equal("1350", TestGame.Text("redpacketText"));
+        Assert.Equal(1, game.Calls("showFlowAd"));
+    }
+
+    private static void SmashUntilClosed()
+    {
+        for (int i = 0; i < 8 && TestGame.Shown("redpacketGratefulUI"); i++) TestGame.Tap("addBtn");
+    }
+
+    [Fact]
+    public void Grateful_TriggerTapPlaysAdAndPaysOrClosesWithoutAd()
+    {
+        var game = new TestGame();
+        game.Ctrl.redpacketGratefulUI.SetActive(true);
+        SmashUntilClosed();
+        Assert.Equal("x 10", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        Assert.Equal(1260, (int)game.Egg["total_packet"]);
+        game.Ctrl.CloseReceiveCompleteUI();
+        game.shell.settings.video_complete = false;
+        game.Ctrl.redpacketGratefulUI.SetActive(true);
+        SmashUntilClosed();
+        Assert.Equal("暂无广告播放!!!", TestGame.Text("toast"));
+        Assert.False(TestGame.Shown("receiveCompleteUI"));
+    }
+
+    [Fact]
+    public void Grateful_FromEggCollectSellsTheEggAndTellsItsCaller()
+    {
+        var game = new TestGame(g => { g.Egg["is_layed"] = true; g.Egg["eggs"][2]["egg_type"] = 1; });
+        AppleCollectUICloseType? closed = null;
+        game.Ctrl.redpacketGratefulUI.GetComponent<RedPackeGratefulUI>().InitData(new UIParams { pos = 2, _closeHandler = (type, jo) => closed = type });
+        game.Ctrl.redpacketGratefulUI.SetActive(true);
+        SmashUntilClosed();
+        Assert.Equal(AppleCollectUICloseType.sellSuccess, closed);
+        Assert.Equal(0, (int)game.Egg["eggs"][2]["egg_type"]);
+        Assert.Equal("x 10", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+    }
+
+    [Fact]
+    public void ReceiveUI_ShowsTheRewardAndClaimsByAdMode()
+    {
+        var game = new TestGame();
+        void Open(string pos) => RequestUtils.GetRewardType(pos, jo =>
+        {
+            game.Ctrl.receiveUI.GetComponent<ReceiveUI>().Init(jo, "test");
+            game.Ctrl.receiveUI.SetActive(true);
+        });
+        Open("sign");
+        TestGame.Run(0.1f);
+        Assert.Equal("x 100", TestGame.Text("receiveUI/textReceiveNum"));
+        Assert.False(TestGame.Shown("btnReceiveFree"));
+        TestGame.Run(3);
+        Assert.True(TestGame.Shown("btnReceiveFree"));
+        Assert.True(TestGame.Shown("btnClose"));
+        TestGame.Tap("btnReceiveAd");
+        Assert.False(TestGame.Shown("receiveUI"));
+        Assert.Equal(1400, (int)game.Egg["total_packet"]);
+        Open("task");
+        TestGame.Run(0.1f);
+        Assert.Equal("x 3", TestGame.Text("receiveUI/textReceiveNum"));
+        Assert.False(TestGame.Get<Button>("btnReceiveAd").interactable);
+        TestGame.Run(1.5f);
+        TestGame.Tap("btnReceiveAd");
+        Assert.Equal(1403, (int)game.Egg["total_packet"]);
+        Open("turntable");
+        TestGame.Run(0.1f);
+        Assert.False(TestGame.Shown("btnReceiveFree"));
+        TestGame.Tap("btnReceiveAd");
+        Assert.Equal(1463, (int)game.Egg["total_packet"]);
+        Assert.Equal(2, game.Calls("showReward"));
+    }
+
+    [Fact]
+    public void Bubble_ShowsAfterItsCountdownClaimsAndComesBack()
+    {
+        var game = new TestGame(wait: 6);
+        Assert.True(TestGame.Shown("bubble0"));
+        Assert.False(TestGame.Shown("bubble1"));
+        TestGame.Tap("bubble0");
+        Assert.False(TestGame.Shown("bubble0"));
+        Assert.Equal("x 30", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        Assert.Equal(1, game.Data.gameConfig.bubble_config.used_times);
+        Assert.Equal(1, (int)game.Config["bubble_config"]["used_times"]);
+        TestGame.Run(21);
+        Assert.True(TestGame.Shown("bubble0"));
+    }
+
+    [Fact]
+    public void RedPacketRain_OpensAfterThirtySecondsUnlessAPopupBlocksIt()
+    {
+        var game = new TestGame();
+        game.Ctrl.OpenHenHouseUI();
+        TestGame.Run(28);
+        Assert.False(TestGame.Shown("redPacketUI"));
+        game.Ctrl.CloseHenHouseUI();
+        TestGame.Run(30);
+        Assert.True(TestGame.Shown("redPacketUI"));
+        TestGame.Tap("redPacketUI");
+        Assert.False(TestGame.Shown("redPacketUI"));
+    }
+
+    [Fact]
+    public void NewPlayerReward_OpensAfterLoadingUntilClaimed()
+    {
+        new TestGame(g => { g.Config["login_config"]["login_reward"] = false; g.Egg["is_new_user"] = 2; });
+        Assert.True(TestGame.Shown("redPacketUI"));
+    }
+}
