@@ -170,6 +170,10 @@ public class RewardTests
         TestGame.Tap("btnReceiveAd");
         Assert.Equal(1463, (int)game.Egg["total_packet"]);
         Assert.Equal(2, game.Calls("showReward"));
+        ReceiveUI ui = game.Ctrl.receiveUI.GetComponent<ReceiveUI>();
+        Assert.Equal("Unsupported reward type.", Assert.Throws<Exception>(() => ui.Init(new JSONObject("{\"reward\":{\"gem\":1},\"ad\":{\"reward_type\":1}}"), "test")).Message);
+        Assert.Equal("ad reward_type error.", Assert.Throws<Exception>(() => ui.Init(new JSONObject("{\"reward\":{\"drip\":1},\"ad\":{\"reward_type\":4},\"rate\":1,\"pos\":\"x\"}"), "test")).Message);
+        Assert.Equal("x ", TestGame.Text("receiveUI/textReceiveNum"));
     }
 
     [Fact]

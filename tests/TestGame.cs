@@ -20,7 +20,8 @@ public class TestGame
 
     public TestGame(Action<TestGame> before = null, bool agreed = true, float wait = 3)
     {
-        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(AppContext.BaseDirectory, Guid.NewGuid() + ".prefs.json"));
+        shell = Play.Scene.Setup();
         foreach (Type t in typeof(GameMain).Assembly.GetTypes())
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -29,7 +30,6 @@ public class TestGame
             }
         }
         ((IDictionary)typeof(MySentManager).GetField("_eventDictionary", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        shell = Play.Scene.Setup();
         if (agreed) PlayerPrefs.SetInt("isProtocolOK", 1);
         before?.Invoke(this);
         SceneManager.LoadScene("OneScene");

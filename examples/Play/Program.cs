@@ -81,7 +81,7 @@ namespace Play
             return null;
         }
 
-        /// <summary>The screen in words: the open panels and scripted objects, and every text shown.</summary>
+        /// <summary>The screen in words: the open panels and scripted objects, the buttons, and every text shown.</summary>
         public static string Show()
         {
             var screen = new System.Text.StringBuilder();
@@ -93,6 +93,7 @@ namespace Play
                 {
                     screen.AppendLine("[panel] " + PathOf(go) + (scripts.Length > 0 ? " (" + string.Join(", ", scripts) + ")" : ""));
                 }
+                if (go.GetComponent<Button>() != null) screen.AppendLine("[button] " + PathOf(go));
                 string text = go.GetComponent<Text>()?.text;
                 if (!string.IsNullOrEmpty(text)) screen.AppendLine("[text]  " + PathOf(go) + ": " + text);
             }
