@@ -44,7 +44,8 @@ public class StartTests
     {
         new TestGame(agreed: false);
         TestGame.Tap("privacyPolicyBtn");
-        Assert.StartsWith("疯狂小鸡隐私政策", TestGame.Text("infoText"));
+        Assert.Contains("隐私政策", TestGame.Text("infoText"));
+        Assert.DoesNotContain("{gamename}", TestGame.Text("infoText"));
         TestGame.Tap("closeBtns");
         Assert.False(TestGame.Shown("privacyPolicyUI"));
         TestGame.Tap("userAgreementBtn");
