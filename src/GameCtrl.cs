@@ -231,6 +231,12 @@ public class GameCtrl : MonoBehaviour
         receiveUI.SetActive(false);
     }
 
+    public void OpenRedPakcetGratefulUI(UIParams uiParams)
+    {
+        redpacketGratefulUI.SetActive(true);
+        redpacketGratefulUI.GetComponent<RedPackeGratefulUI>().InitData(uiParams);
+    }
+
     public void CloseRedPakcetGratefulUI()
     {
         redpacketGratefulUI.SetActive(false);

@@ -182,7 +182,6 @@ public class MainUI : MonoBehaviour
         // Listeners are added here and removed in OnDisable so a hidden screen receives no events.
         EventBus.GetInstance().AddListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().AddListener("--reset-redpacket-time--", SetBubble);
-        EventBus.GetInstance().AddListener("--refresh-money-count--", RefreshRedpacketText);
         if (gameData != null)
         {
             redpacketText.text = gameData.config.total_packet.ToString();
@@ -205,7 +204,6 @@ public class MainUI : MonoBehaviour
         }
         EventBus.GetInstance().RemoveListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().RemoveListener("--reset-redpacket-time--", SetBubble);
-        EventBus.GetInstance().RemoveListener("--refresh-money-count--", RefreshRedpacketText);
         GameMain.GetInstance().HideGuideHand();
     }
 

@@ -25,7 +25,11 @@ public class AccelerateTests
     [Fact]
     public void ManualAccelerate_CoolDownStateShowsTheMaskInsteadOfCutting()
     {
-        var game = new TestGame(g => { g.Config["accelerate_rewards"][0]["acc_tips_state"] = 2; g.Egg["egg_now_grow_time"] = 600; }, wait: 62);
+        var game = new TestGame(g => { g.Config["accelerate_rewards"][0]["acc_tips_state"] = 2; g.Egg["egg_now_grow_time"] = 600; });
+        Assert.True(TestGame.Shown("accelerateIntervalMask"));
+        Assert.StartsWith("covered by", Program.Click("accelerateBtn"));
+        Assert.Equal(0, AccelerateManager.GetInstance().manual_add_energy_value);
+        TestGame.Run(60);
         Assert.False(TestGame.Shown("accelerateIntervalMask"));
         TestGame.Tap("accelerateBtn", 8);
         Assert.True(TestGame.Shown("accelerateIntervalMask"));
@@ -72,13 +76,20 @@ public class AccelerateTests
         var ad = TapReceive(3);
         Assert.Equal(1, ad.Calls("showInsterAd"));
         Assert.False(TestGame.Shown("accelerateTipsUI"));
+        new TestGame(g => g.Config["finger_tap"] = new JsonArray());
+        Assert.False(TestGame.Shown("receiveBtn"));
     }
 
     [Fact]
-    public void AccelerateTips_SureGetPaysThePopupRewardOrDoublesProgress()
+    public void AccelerateTips_SureClosesTheTipFormAndSureGetPaysOrDoublesProgress()
     {
-        var game = new TestGame();
+        var game = new TestGame(g => Popup(g, 1));
+        game.Ctrl.OpenAccelerateTipsUI(game.Data.gameConfig.accelerate_rewards[3]);
+        Assert.False(TestGame.Shown("sureGetBtn"));
+        TestGame.Tap("tipObj/sureBtn");
+        Assert.False(TestGame.Shown("accelerateTipsUI"));
         game.Ctrl.OpenAccelerateTipsUI(game.Data.gameConfig.finger_tap[0]);
+        Assert.False(TestGame.Shown("tipObj/sureBtn"));
         TestGame.Tap("sureGetBtn");
         TestGame.Run(2);
         Assert.False(TestGame.Shown("accelerateTipsUI"));

@@ -16,13 +16,23 @@ public class RewardTests
     public void OnlineReward_PlaysAdClaimsPacketAndCoolsDown()
     {
         var game = new TestGame();
-        TestGame.Tap("onLineRewardBtn");
-        Assert.Equal("x 60", TestGame.Text("receiveCompleteUI/textReceiveNum"));
-        Assert.Equal(1260, (int)game.Egg["total_packet"]);
+        void Claim()
+        {
+            TestGame.Tap("onLineRewardBtn");
+            Assert.Equal("x 60", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+            TestGame.Tap("receiveCompleteUI/sureBtn");
+            TestGame.Run(2);
+            Assert.Equal(game.Egg["total_packet"].ToString(), TestGame.Text("redpacketText"));
+        }
+        Claim();
+        Assert.Equal("1260", TestGame.Text("redpacketText"));
         Assert.Equal(1, game.Data.gameConfig.online_config.used_times);
-        Assert.True(TestGame.Shown("onlineRewardIntervalMask"));
+        Assert.StartsWith("covered by", Play.Program.Click("onLineRewardBtn"));
+        Assert.Equal(1, game.Calls("showReward"));
         TestGame.Run(90);
         Assert.False(TestGame.Shown("onlineRewardIntervalMask"));
+        Claim();
+        Assert.Equal("1320", TestGame.Text("redpacketText"));
     }
 
     [Fact]
@@ -104,38 +114,45 @@ public class RewardTests
         Assert.Equal(1, game.Calls("showFlowAd"));
     }
 
-    private static void SmashUntilClosed()
+    private static void SmashEgg(string egg)
     {
+        TestGame.Tap(egg);
         for (int i = 0; i < 8 && TestGame.Shown("redpacketGratefulUI"); i++) TestGame.Tap("addBtn");
     }
 
     [Fact]
-    public void Grateful_TriggerTapPlaysAdAndPaysOrClosesWithoutAd()
+    public void Grateful_RipeEggTapSellsItThroughTheAdAndEmptiesItsSlot()
     {
-        var game = new TestGame();
-        game.Ctrl.redpacketGratefulUI.SetActive(true);
-        SmashUntilClosed();
+        var game = new TestGame(g => { g.Egg["is_layed"] = true; g.Egg["eggs"][1]["egg_type"] = 1; g.Egg["eggs"][2]["egg_type"] = 2; });
+        SmashEgg("egg1");
+        Assert.Single(game.shell.calls, c => c.Contains("game/egg/gainsell") && c.Contains("\"pos\":1,"));
         Assert.Equal("x 10", TestGame.Text("receiveCompleteUI/textReceiveNum"));
-        Assert.Equal(1260, (int)game.Egg["total_packet"]);
-        game.Ctrl.CloseReceiveCompleteUI();
-        game.shell.settings.video_complete = false;
-        game.Ctrl.redpacketGratefulUI.SetActive(true);
-        SmashUntilClosed();
-        Assert.Equal("暂无广告播放!!!", TestGame.Text("toast"));
-        Assert.False(TestGame.Shown("receiveCompleteUI"));
+        Assert.Equal("50", TestGame.Text("extraText"));
+        Assert.False(TestGame.Shown("egg1"));
+        Assert.Equal(1, PlayerPrefs.GetInt("eggCount"));
+        TestGame.Tap("receiveCompleteUI/sureBtn");
+        TestGame.Run(2);
+        Assert.Equal("1260", TestGame.Text("redpacketText"));
+        Assert.Equal(1, game.Calls("requestNet game/egg"));
+        SmashEgg("egg2");
+        TestGame.Tap("receiveCompleteUI/sureBtn");
+        TestGame.Run(2);
+        Assert.Equal(game.Egg["total_packet"].ToString(), TestGame.Text("redpacketText"));
+        Assert.Equal(2, game.Calls("requestNet game/egg"));
+        Assert.True(TestGame.Shown("accelerateLay"));
+        Assert.Equal(2, GameMain.GetInstance().eggCount);
     }
 
     [Fact]
-    public void Grateful_FromEggCollectSellsTheEggAndTellsItsCaller()
+    public void Grateful_AdNotWatchedKeepsTheEggAndClosesAtAFullBar()
     {
-        var game = new TestGame(g => { g.Egg["is_layed"] = true; g.Egg["eggs"][2]["egg_type"] = 1; });
-        AppleCollectUICloseType? closed = null;
-        game.Ctrl.redpacketGratefulUI.GetComponent<RedPackeGratefulUI>().InitData(new UIParams { pos = 2, _closeHandler = (type, jo) => closed = type });
-        game.Ctrl.redpacketGratefulUI.SetActive(true);
-        SmashUntilClosed();
-        Assert.Equal(AppleCollectUICloseType.sellSuccess, closed);
-        Assert.Equal(0, (int)game.Egg["eggs"][2]["egg_type"]);
-        Assert.Equal("x 10", TestGame.Text("receiveCompleteUI/textReceiveNum"));
+        var game = new TestGame(g => { g.Egg["is_layed"] = true; g.Egg["eggs"][1]["egg_type"] = 1; });
+        game.shell.settings.video_complete = false;
+        SmashEgg("egg1");
+        Assert.Equal("暂无广告播放!!!", TestGame.Text("toast"));
+        Assert.False(TestGame.Shown("receiveCompleteUI"));
+        Assert.True(TestGame.Shown("egg1"));
+        Assert.Equal(1, (int)game.Egg["eggs"][1]["egg_type"]);
     }
 
     [Fact]

@@ -34,6 +34,8 @@ public class StartTests
         Assert.True(TestGame.Shown("redPacketSureGuideBtn"));
         Assert.Equal("x 100", TestGame.Text("receiveCompleteUI/textReceiveNum"));
         TestGame.Tap("receiveCompleteUI/sureBtn");
+        TestGame.Run(2);
+        Assert.Equal("100", TestGame.Text("redpacketText"));
         Assert.True(GameMain.GetInstance().isCompleteNoviceGuide);
         Assert.False(TestGame.Shown("redPacketSureGuideBtn"));
         Assert.False(TestGame.Shown("accGuideBtn"));
@@ -105,13 +107,26 @@ public class StartTests
     }
 
     [Fact]
-    public void BadToken_ConfigRefusalShowsToastAndReloads()
+    public void BadToken_ConfigRefusalShowsToastAndReloadsLoggingNoException()
     {
         new TestGame(g => g.shell.settings.user["token"] = "stale", wait: 0);
         Engine.Step();
         Assert.Equal("网络不好，请重新进入", TestGame.Text("toast"));
         GameMain first = GameMain.GetInstance();
-        Engine.Step();
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        Debug.unityLogger.logEnabled = true;
+        try
+        {
+            Engine.Step();
+        }
+        finally
+        {
+            Debug.unityLogger.logEnabled = false;
+            Console.SetOut(stdout);
+        }
         Assert.NotSame(first, GameMain.GetInstance());
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 }

@@ -20,7 +20,10 @@ public class TestGame
 
     public TestGame(Action<TestGame> before = null, bool agreed = true, float wait = 3)
     {
-        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(AppContext.BaseDirectory, Guid.NewGuid() + ".prefs.json"));
+        // An empty prefs file, as mktemp makes: a first launch.
+        string prefs = Path.Combine(AppContext.BaseDirectory, Guid.NewGuid() + ".prefs.json");
+        File.WriteAllText(prefs, "");
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs);
         shell = Play.Scene.Setup();
         foreach (Type t in typeof(GameMain).Assembly.GetTypes())
         {

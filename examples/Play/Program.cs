@@ -77,9 +77,31 @@ namespace Play
             if (button == null) return "no button at " + path;
             if (!go.activeInHierarchy) return "not on screen: " + PathOf(go);
             if (!button.interactable) return "not interactable: " + PathOf(go);
-            button.onClick.Invoke();
+            GameObject cover = CoverOf(go);
+            if (cover != null) return "covered by " + PathOf(cover) + ": " + PathOf(go);
+            try
+            {
+                button.onClick.Invoke();
+            }
+            catch (Exception e)
+            {
+                // As Unity's event system: a listener's exception is logged and the frame goes on.
+                Debug.LogException(e);
+            }
             return null;
         }
+
+        /// <summary>What takes the tap first: a shown image drawn after the button, not inside it, whose rect holds the button's centre.</summary>
+        private static GameObject CoverOf(GameObject button)
+        {
+            List<GameObject> drawn = All().Where(o => o.activeInHierarchy).ToList();
+            Vector3 at = button.transform.position;
+            return drawn.Skip(drawn.IndexOf(button) + 1).FirstOrDefault(o => o.GetComponent<Image>() != null
+                && !PathOf(o).StartsWith(PathOf(button) + "/") && Holds((RectTransform)o.transform, at));
+        }
+
+        private static bool Holds(RectTransform rect, Vector3 at) =>
+            Math.Abs(at.x - rect.position.x) < rect.sizeDelta.x / 2 && Math.Abs(at.y - rect.position.y) < rect.sizeDelta.y / 2;
 
         /// <summary>The screen in words: the open panels and scripted objects, the buttons, and every text shown.</summary>
         public static string Show()

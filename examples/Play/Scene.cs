@@ -1,6 +1,7 @@
 // The host's part of Unity: it registers the Android shell stand-in under the Java class name
 // MySentManager calls, the AudioCtrl prefab, and the builder of scene "OneScene" (the objects the
-// scripts look up, the panels with their scripts, the array lengths). Every other reference is a
+// scripts look up, the panels with their scripts, the array lengths, the layout the scripts
+// assume: masks over their buttons, dialog buttons in their groups). Every other reference is a
 // blank placeholder made by the engine stand-in.
 using System;
 using System.IO;
@@ -37,6 +38,18 @@ namespace Play
         private static T Child<T>(GameObject parent, string name, bool active = true) where T : Component =>
             Child(parent, name, active).AddComponent<T>();
 
+        /// <summary>A cooldown mask laid over its button: drawn after it, on the same rect at this place.</summary>
+        private static Image Over(Button button, Vector3 at, string name, bool active = true)
+        {
+            Image mask = Child<Image>(button.transform.parent.gameObject, name, active);
+            foreach (RectTransform rect in new[] { (RectTransform)button.transform, (RectTransform)mask.transform })
+            {
+                rect.localPosition = at;
+                rect.sizeDelta = new Vector2(160, 160);
+            }
+            return mask;
+        }
+
         private static void Build()
         {
             // The canvas first, so the main screen wakes before GameMain.
@@ -46,11 +59,14 @@ namespace Play
             MainUI mainUI = menu.AddComponent<MainUI>();
             menu.AddComponent<HorseRaceLamp>();
             mainUI.redpacketText = Child<Text>(menu, "redpacketText");
+            mainUI.redpacketText.text = "0";
             mainUI.accelerateBtn = Child<AccButtonClickInterval>(menu, "accelerateBtn").GetComponent<Button>();
-            mainUI.receiveBtn = Child<AccButtonClickInterval>(menu, "receiveBtn").GetComponent<Button>();
-            mainUI.accelerateIntervalMask = Child<Image>(menu, "accelerateIntervalMask");
+            mainUI.receiveObj = Child(menu, "receiveObj");
+            mainUI.receiveBtn = Child<AccButtonClickInterval>(mainUI.receiveObj, "receiveBtn").GetComponent<Button>();
+            mainUI.accelerateIntervalMask = Over(mainUI.accelerateBtn, new Vector3(0, -600), "accelerateIntervalMask");
             mainUI.accelerateIntervalText = Child<Text>(mainUI.accelerateIntervalMask.gameObject, "accelerateIntervalText");
-            mainUI.onlineRewardIntervalMask = Child<Image>(menu, "onlineRewardIntervalMask", false);
+            mainUI.onLineRewardBtn = Child<Button>(menu, "onLineRewardBtn");
+            mainUI.onlineRewardIntervalMask = Over(mainUI.onLineRewardBtn, new Vector3(-400, 300), "onlineRewardIntervalMask", false);
             mainUI.onlineRewardIntervalText = Child<Text>(mainUI.onlineRewardIntervalMask.gameObject, "onlineRewardIntervalText");
             mainUI.bubbleArr = new RandomRewardBtn[3];
             for (int i = 0; i < mainUI.bubbleArr.Length; i++) mainUI.bubbleArr[i] = Child<RandomRewardBtn>(menu, "bubble" + i, false);
@@ -92,6 +108,11 @@ namespace Play
             ctrl.receiveUI = receiveUI.gameObject;
             ctrl.receiveCompleteUI = Child<ReceiveCompleteUI>(canvas, "receiveCompleteUI", false).gameObject;
             AccelerateTipsUI tips = Child<AccelerateTipsUI>(canvas, "accelerateTipsUI", false);
+            tips.redOrProObj = Child(tips.gameObject, "redOrProObj");
+            tips.tipsTypeValueText = Child<Text>(tips.redOrProObj, "tipsTypeValueText");
+            tips.sureGetBtn = Child<Button>(tips.redOrProObj, "sureGetBtn");
+            tips.tipObj = Child(tips.gameObject, "tipObj");
+            tips.sureBtn = Child<Button>(tips.tipObj, "sureBtn");
             tips.contentSp = new Sprite[2];
             ctrl.accelerateTipsUI = tips.gameObject;
             PiggyBankUI piggyBank = Child<PiggyBankUI>(canvas, "piggyBankUI", false);

@@ -25,6 +25,11 @@ namespace UnityEngine
         internal bool destroyed;
 
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
+        // As in Unity, a destroyed object equals null.
+        public static bool operator ==(Object a, Object b) => a ? ReferenceEquals(a, b) : !b;
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object other) => ReferenceEquals(this, other);
+        public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
         public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null);

@@ -142,8 +142,10 @@ namespace UnityEngine
             if (path != loadedFrom)
             {
                 loadedFrom = path;
-                values = File.Exists(path)
-                    ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path))
+                // An empty file (as mktemp makes) holds no prefs.
+                string text = File.Exists(path) ? File.ReadAllText(path) : "";
+                values = text.Trim() != ""
+                    ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(text)
                     : new Dictionary<string, JsonElement>();
             }
             return values;
