@@ -69,10 +69,19 @@ public class AccelerateTests
         Assert.Equal("1220", TestGame.Text("redpacketText"));
         Assert.Equal(1220, (int)paid.Egg["total_packet"]);
         Assert.Equal(1, (int)paid.Egg["egg_accelerate_used_times"]);
-        var tips = TapReceive(1);
+        // After a manual accelerate reward of 30, the trigger tap's form still pays its own 20.
+        var tips = new TestGame(g => Popup(g, 1));
+        TestGame.Tap("accelerateBtn", 3);
+        TestGame.Tap("sureGetBtn");
+        TestGame.Run(3);
+        TestGame.Tap("receiveBtn", 7);
         Assert.True(TestGame.Shown("accelerateTipsUI"));
         Assert.Equal("20", TestGame.Text("tipsTypeValueText"));
-        Assert.Equal(1200, (int)tips.Egg["total_packet"]);
+        Assert.Equal("1230", TestGame.Text("redpacketText"));
+        TestGame.Tap("sureGetBtn");
+        TestGame.Run(2);
+        Assert.Contains(tips.shell.calls, c => c.StartsWith("[android] requestNet game/egg/accelerate ") && c.EndsWith("\"accelerate_times\":0,\"red_packet\":\"20\"}"));
+        Assert.Equal("1250", TestGame.Text("redpacketText"));
         var ad = TapReceive(3);
         Assert.Equal(1, ad.Calls("showInsterAd"));
         Assert.False(TestGame.Shown("accelerateTipsUI"));
