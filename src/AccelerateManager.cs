@@ -181,7 +181,7 @@ public class AccelerateManager
         if (isLogin)
         {
             manual_add_energy_value = PlayerPrefs.GetInt("manual_add_energy_value");
-            manual_random_value = PlayerPrefs.GetInt("manual_random_value");
+            manual_random_value = PlayerPrefs.GetInt("manual_random_value", UnityEngine.Random.Range(2, 8));
             if (CurPopup != null)
             {
                 if (CurPopup.acc_tips_state == 2)

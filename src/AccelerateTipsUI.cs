@@ -43,7 +43,7 @@ public class AccelerateTipsUI : MonoBehaviour
     void OnClickSureGetBtn()
     {
         GameCtrl.GetInstance().CloseAccelerateTipsUI();
-        if (value == 0)
+        if (popupReward != null)
         {
             AccelerateManager.GetInstance().SentMsg(AddEnergySuccess);
             EffectsManager.GetInstance().PlayFlyEggOrCoin(gameObject.transform.position, true, () =>
@@ -100,6 +100,7 @@ public class AccelerateTipsUI : MonoBehaviour
 
     public void InitUI(EggAccelerateRewards info)
     {
+        popupReward = null;
         manualAcceletateTipsType = (EnumClass.ManualAccelerateTipsType)info.acc_tips_state;
         if (manualAcceletateTipsType == EnumClass.ManualAccelerateTipsType.LayingProgress || manualAcceletateTipsType == EnumClass.ManualAccelerateTipsType.RewardRedPacket)
         {

@@ -46,6 +46,8 @@ public class GameMain : MonoBehaviour
     public bool isSelfHome = true;
 
     MySentManager SentManager;
+    // 加入时的监听，OnDestroy 时移除同一个
+    Action<object> onRefreshAllUI, onWXLoginSuccess;
 
     GameData gameData = new GameData();
     List<TaskInfo> itemList = new List<TaskInfo>();
@@ -138,7 +140,7 @@ public class GameMain : MonoBehaviour
         GameCtrl.GetInstance().mainUI.SetActive(true);
         GameCtrl.GetInstance().stealUI.SetActive(false);
         EventBus.GetInstance().AddListener(EventDef.LOAD_TASK_DATA_SUCCESS, OnLoadTaskDataSuccess);
-        EventBus.GetInstance().AddListener(EventDef.REFRESH_ALL_UI, (object p) => { GetInstance().RefreshAllUI(); });
+        EventBus.GetInstance().AddListener(EventDef.REFRESH_ALL_UI, onRefreshAllUI = (object p) => { GetInstance().RefreshAllUI(); });
         EventBus.GetInstance().AddListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().AddListener("--reset-redpacket-time--", SetWindFallTimeInterval);
         EventBus.GetInstance().AddListener("--notice-is-play--", RefreshNoticePlay);
@@ -194,9 +196,9 @@ public class GameMain : MonoBehaviour
         // Starts the server calls with the cached user info. The config and tutorial requests run
         // in parallel, so neither callback may assume the other one has finished.
         OnCallBackVisitSuccess(MySentManager.GetInstance().GetUserInfo());
-        //游戏是否是玩客关系信息
-        PlayerPrefs.SetInt("isTrial", 1);
-        EventBus.GetInstance().AddListener(EventDef.WX_LOGIN_SUCCESS, (object p) => {
+        //游戏是否是玩客关系信息：首次默认为玩客，登录成功后保持 0
+        PlayerPrefs.SetInt("isTrial", PlayerPrefs.GetInt("isTrial", 1));
+        EventBus.GetInstance().AddListener(EventDef.WX_LOGIN_SUCCESS, onWXLoginSuccess = (object p) => {
             PlayerPrefs.SetInt("isTrial", 0);
             if (GameCtrl.GetInstance().wXLoadingUI.gameObject.activeSelf)
             {
@@ -320,10 +322,9 @@ public class GameMain : MonoBehaviour
         joTemp.AddField("token", GetGameData().playerInfo.token);
         joTemp.AddField("uid", GetGameData().playerInfo.uid);
         joTemp.AddField("ip", "192.168.1.1");
-        // A failed request retries at once and with no limit. The callback argument is not passed
-        // on to the retry.
-        MySentManager.GetInstance().PostRequest("game/egg", joTemp, LoadEggsDataSuccessCallBack, (string error) => {
-            SentEggInfo();
+        // A failed request retries after two seconds, as OpenToast does, with the same callback.
+        MySentManager.GetInstance().PostRequest("game/egg", joTemp, (JSONObject jo) => CallBackMature(jo, action), (string error) => {
+            LeanTween.delayedCall(gameObject, 2, () => { SentEggInfo(action); });
         });
     }
 
@@ -997,9 +998,8 @@ public class GameMain : MonoBehaviour
             LeanTween.cancel(hand);
         }
         EventBus.GetInstance().RemoveListener(EventDef.LOAD_TASK_DATA_SUCCESS, OnLoadTaskDataSuccess);
-        // This lambda is a new delegate, not the one added in Awake, so this remove does not match
-        // the listener added there.
-        EventBus.GetInstance().RemoveListener(EventDef.REFRESH_ALL_UI, (object p) => { GetInstance().RefreshAllUI(); });
+        EventBus.GetInstance().RemoveListener(EventDef.REFRESH_ALL_UI, onRefreshAllUI);
+        EventBus.GetInstance().RemoveListener(EventDef.WX_LOGIN_SUCCESS, onWXLoginSuccess);
         EventBus.GetInstance().RemoveListener("--refresh-lay-egg-state--", RefreshLayEggState);
         EventBus.GetInstance().RemoveListener("--reset-redpacket-time--", SetWindFallTimeInterval);
         EventBus.GetInstance().RemoveListener("--notice-is-play--", RefreshNoticePlay);

@@ -44,7 +44,7 @@ public class HenHouseItem : MonoBehaviour
     public void InitUI(HenHouseInfo henHouseInfo)
     {
         henHouseLevelText.text = string.Format("{0}级鸡舍", henHouseInfo.curLv);
-        conditionText.text = string.Format("再领<color=#e51111>{0}</color>个鸡蛋可领取奖励", henHouseInfo.condition);
+        conditionText.text = string.Format("再领<color=#e51111>{0}</color>个鸡蛋可领取奖励", henHouseInfo.condition - henHouseInfo.completePress);
         // Converting to double avoids integer division; e.g. 7 of 30 eggs gives a bar size of
         // about 0.233.
         scrollbar.size = (float)(henHouseInfo.completePress / System.Convert.ToDouble(henHouseInfo.condition));

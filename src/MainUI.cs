@@ -251,8 +251,8 @@ public class MainUI : MonoBehaviour
             clockInBtn.gameObject.SetActive(false);
             onLineRewardBtn.gameObject.SetActive(false);
             receiveObj.gameObject.SetActive(false);
-            piggyBankBtn.gameObject.SetActive(false);
-            henHouseBtn.gameObject.SetActive(false);
+            if (piggyBankBtn != null) piggyBankBtn.gameObject.SetActive(false);
+            if (henHouseBtn != null) henHouseBtn.gameObject.SetActive(false);
             taskBtn.gameObject.SetActive(false);
             lowBar.SetActive(false);
             homePageBtn.transform.localPosition = new Vector3(-240, 66, 0f);
@@ -276,6 +276,7 @@ public class MainUI : MonoBehaviour
             {
                 accelerateIntervalMask.gameObject.SetActive(true);
                 accelerateIntervalTime = AccelerateManager.GetInstance().manual_add_energy_interval_now_time;
+                CancelInvoke("SetAccelerateCountDownText");
                 InvokeRepeating("SetAccelerateCountDownText", 0f, 1f);
             }
         }
@@ -594,9 +595,9 @@ public class MainUI : MonoBehaviour
                     gameData.config.egg_now_grow_time -= accelerateTime;
                     AccelerateManager.GetInstance().SentMsg(accelerateTime);
                     GameCtrl.GetInstance().accelerateUI.RefreshGrowTime();
-                    // The energy fly plays only while grow time is left; at zero the egg is
-                    // finished.
-                    if (gameData.config.egg_now_grow_time != 0)
+                    // The energy fly plays only while grow time is left; at zero or below the egg
+                    // is finished.
+                    if (gameData.config.egg_now_grow_time > 0)
                     {
                         MoveEnergySlider();
                     }
@@ -682,12 +683,20 @@ public class MainUI : MonoBehaviour
         JSONObject post = new JSONObject();
         post.AddField("token", GameMain.GetInstance().GetGameData().playerInfo.token);
         MySentManager.GetInstance().PostRequest("game/carve/info", post, (res) => {
-            // The response is parsed without checking code or null, so a failed request leaves
-            // this callback with nothing to show.
-            ClockInManager.GetInstance().clockInData = JsonUtility.FromJson<ClockInData>(res["data"].ToString());
-            ClockInManager.GetInstance().InitData();
-            GameCtrl.GetInstance().OpenClockInUI();
-        }, null);
+            // A failed request or error code shows the network toast, as the online reward does.
+            if (res != null && res["code"].ToInt() == 0)
+            {
+                ClockInManager.GetInstance().clockInData = JsonUtility.FromJson<ClockInData>(res["data"].ToString());
+                ClockInManager.GetInstance().InitData();
+                GameCtrl.GetInstance().OpenClockInUI();
+            }
+            else
+            {
+                GameMain.GetInstance().OpenToast();
+            }
+        }, (error) => {
+            GameMain.GetInstance().OpenToast();
+        });
     }
 
     private void PlayFingerAnimation()
@@ -716,6 +725,7 @@ public class MainUI : MonoBehaviour
     private void SetBubble(object obj = null)
     {
         int showLength = 0;
+        bubbleList.Clear();
         // At most one bubble per slot is shown, limited by the daily uses left; e.g. 10 per day
         // with 9 used gives 1.
         if (gameData.gameConfig.bubble_config.day_times > gameData.gameConfig.bubble_config.used_times + bubbleArr.Length)
@@ -739,8 +749,8 @@ public class MainUI : MonoBehaviour
             bubble.downtime = gameData.gameConfig.bubble_config.list[gameData.gameConfig.bubble_config.used_times + i];
             bubbleList.Add(bubble);
         }
-        // The refresh is repeated every second; SetBubble runs on every reset event and appends
-        // more entries each time.
+        // The refresh is repeated every second; each reset event rebuilds the list and restarts it.
+        CancelInvoke("RefreshBubbleTime");
         InvokeRepeating("RefreshBubbleTime", 0f, 1f);
     }
 
@@ -758,11 +768,11 @@ public class MainUI : MonoBehaviour
                 {
                     // A claimed slot gets its next countdown from the list at the used count plus
                     // 2.
-                    bubbleList[i].downtime = gameData.gameConfig.bubble_config.list[gameData.gameConfig.bubble_config.used_times + 2];
+                    bubbleList.Find(b => b.index == i).downtime = gameData.gameConfig.bubble_config.list[gameData.gameConfig.bubble_config.used_times + 2];
                 }
                 else
                 {
-                    bubbleList.Remove(bubbleList[i]);
+                    bubbleList.Remove(bubbleList.Find(b => b.index == i));
                     GameMain.GetInstance().FingerShowOrHide(false);
                 }
             }
@@ -782,7 +792,7 @@ public class MainUI : MonoBehaviour
                 // build.
                 if(bubbleList[i].downtime <= 0 && !GameMain.GetInstance().isApprove)
                 {
-                    bubbleArr[i].gameObject.SetActive(true);
+                    bubbleArr[bubbleList[i].index].gameObject.SetActive(true);
                 }
             }
         }

@@ -38,14 +38,18 @@ public class ObjectPool : MonoBehaviour
 
         if (pool[go.name].Count == 0)
         {
-            // New instances always take position in world space and get the parent. Reused ones
-            // honour space but keep their current parent.
+            // New instances get the parent and, like reused ones, take position in the given space.
             GameObject ogj = GameObject.Instantiate(go, position, rotation, parent);
             ogj.name = go.name;
+            if (space == Space.Self)
+            {
+                ogj.transform.localPosition = position;
+            }
             return ogj;
         }
 
         GameObject obj = pool[go.name].Dequeue();
+        obj.transform.SetParent(parent);
         obj.SetActive(true);
         if (space == Space.World)
         {

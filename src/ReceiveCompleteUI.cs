@@ -75,12 +75,12 @@ public class ReceiveCompleteUI : MonoBehaviour
     }
 
     /// <summary>
-    /// This overload sets fixed display values and never sets price, so a later confirm would parse
-    /// a null price.
+    /// This overload sets fixed display values; the price it is given is what confirm adds.
     /// </summary>
     public void Init(string jo)
     {
         Debug.Log(2222);
+        price = jo;
 
         textReceiveNum.text = 50.ToString();
 

@@ -120,6 +120,8 @@ public class RedPackeGratefulUI : MonoBehaviour
         //来自外部游戏
         if (_uiParams != null)
         {
+            // Kept for the callback: closing the panel meanwhile clears _uiParams.
+            UIParams uiParams = _uiParams;
             reqJSON.AddField("pos", _uiParams.pos);
             reqJSON.AddField("egg_type", 5); //感恩红包
             reqJSON.AddField("is_ad", true); //感恩红包
@@ -145,7 +147,7 @@ public class RedPackeGratefulUI : MonoBehaviour
                     }
 
                     // The caller's close handler is told of the sale before this panel closes.
-                    _uiParams._closeHandler(AppleCollectUICloseType.sellSuccess, jo);
+                    uiParams._closeHandler(AppleCollectUICloseType.sellSuccess, jo);
                     GameCtrl.GetInstance().CloseRedPakcetGratefulUI();
                 }
                 else

@@ -29,7 +29,12 @@ public class AccelerateTests
         Assert.True(TestGame.Shown("accelerateIntervalMask"));
         Assert.StartsWith("covered by", Program.Click("accelerateBtn"));
         Assert.Equal(0, AccelerateManager.GetInstance().manual_add_energy_value);
-        TestGame.Run(60);
+        // A refresh during the cooldown restarts it at 60 seconds and keeps one countdown.
+        TestGame.Run(30);
+        GameMain.GetInstance().RefreshAllUI();
+        TestGame.Run(45);
+        Assert.True(TestGame.Shown("accelerateIntervalMask"));
+        TestGame.Run(20);
         Assert.False(TestGame.Shown("accelerateIntervalMask"));
         TestGame.Tap("accelerateBtn", 8);
         Assert.True(TestGame.Shown("accelerateIntervalMask"));
@@ -92,7 +97,8 @@ public class AccelerateTests
     [Fact]
     public void AccelerateTips_SureClosesTheTipFormAndSureGetPaysOrDoublesProgress()
     {
-        var game = new TestGame(g => Popup(g, 1));
+        // The doubled progress carries no packet.
+        var game = new TestGame(g => { Popup(g, 1); g.Config["accelerate_rewards"][1]["rewards"] = 0; });
         game.Ctrl.OpenAccelerateTipsUI(game.Data.gameConfig.accelerate_rewards[3]);
         Assert.False(TestGame.Shown("sureGetBtn"));
         TestGame.Tap("tipObj/sureBtn");
@@ -108,6 +114,7 @@ public class AccelerateTests
         Assert.Equal("两倍进度", TestGame.Text("tipsTypeValueText"));
         TestGame.Tap("sureGetBtn");
         TestGame.Run(0.5f);
+        Assert.Equal(1220, (int)game.Egg["total_packet"]);
         Assert.True((bool)game.Egg["is_layed"]);
         Assert.True(TestGame.Shown("egg0"));
     }

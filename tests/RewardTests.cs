@@ -112,6 +112,13 @@ public class RewardTests
         TestGame.Run(1);
         Assert.Equal("1350", TestGame.Text("redpacketText"));
         Assert.Equal(1, game.Calls("showFlowAd"));
+        // The one-argument form adds the price it is given.
+        int total = game.Data.config.total_packet;
+        game.Ctrl.receiveCompleteUI.SetActive(true);
+        game.Ctrl.receiveCompleteUI.GetComponent<ReceiveCompleteUI>().Init("50");
+        Engine.Step();
+        Assert.Null(Play.Program.Click("receiveCompleteUI/sureBtn"));
+        Assert.Equal(total + 50, game.Data.config.total_packet);
     }
 
     private static void SmashEgg(string egg)
@@ -141,6 +148,19 @@ public class RewardTests
         Assert.Equal(2, game.Calls("requestNet game/egg"));
         Assert.True(TestGame.Shown("accelerateLay"));
         Assert.Equal(2, GameMain.GetInstance().eggCount);
+        // Giving up while the sale is pending still empties the sold slot.
+        game = new TestGame(g => { g.Egg["is_layed"] = true; g.Egg["eggs"][1]["egg_type"] = 1; });
+        TestGame.Tap("egg1");
+        for (int i = 0; i < 8 && game.Calls("showReward") == 0; i++)
+        {
+            Engine.Step();
+            Play.Program.Click("addBtn");
+        }
+        for (int i = 0; i < 60 && game.Calls("requestNet game/egg/gainsell") == 0; i++) Engine.Step();
+        Assert.Null(Play.Program.Click("giveupBtn"));
+        TestGame.Run(1);
+        Assert.False(TestGame.Shown("egg1"));
+        Assert.Equal("x 10", TestGame.Text("receiveCompleteUI/textReceiveNum"));
     }
 
     [Fact]
@@ -196,7 +216,12 @@ public class RewardTests
     [Fact]
     public void Bubble_ShowsAfterItsCountdownClaimsAndComesBack()
     {
-        var game = new TestGame(wait: 6);
+        var game = new TestGame(wait: 1);
+        // A second reset starts the countdowns again, once: bubble0 shows four seconds later.
+        EventBus.GetInstance().Emit("--reset-redpacket-time--");
+        TestGame.Run(3.5f);
+        Assert.False(TestGame.Shown("bubble0"));
+        TestGame.Run(1);
         Assert.True(TestGame.Shown("bubble0"));
         Assert.False(TestGame.Shown("bubble1"));
         TestGame.Tap("bubble0");
@@ -206,6 +231,16 @@ public class RewardTests
         Assert.Equal(1, (int)game.Config["bubble_config"]["used_times"]);
         TestGame.Run(21);
         Assert.True(TestGame.Shown("bubble0"));
+        // Near the daily limit each claim hides its own slot.
+        game = new TestGame(g => g.Config["bubble_config"]["used_times"] = 8, wait: 51);
+        Assert.True(TestGame.Shown("bubble1"));
+        TestGame.Tap("bubble0");
+        TestGame.Tap("receiveCompleteUI/sureBtn");
+        TestGame.Run(2);
+        Assert.False(TestGame.Shown("bubble0"));
+        TestGame.Tap("bubble1");
+        Assert.False(TestGame.Shown("bubble1"));
+        Assert.Equal(10, game.Data.gameConfig.bubble_config.used_times);
     }
 
     [Fact]

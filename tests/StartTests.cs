@@ -95,7 +95,7 @@ public class StartTests
     [Fact]
     public void WeChatLogin_ReloadsTheSceneOnce()
     {
-        new TestGame();
+        var game = new TestGame();
         GameMain first = GameMain.GetInstance();
         MySentManager.GetInstance().LoginWX();
         TestGame.Run(3);
@@ -104,6 +104,11 @@ public class StartTests
         Assert.Single(roots, r => r.name == "MainCanvas");
         Assert.Single(roots, r => r.name == "AudioCtrl");
         Assert.Contains("redpacketText: 1200", Program.Show());
+        // A start after the login reads the user info.
+        Assert.Equal(1, game.Calls("isLogin"));
+        // A player who logged in before and is logged out now gets the login prompt.
+        new TestGame(g => { PlayerPrefs.SetInt("isTrial", 0); g.shell.settings.is_login = false; });
+        Assert.True(TestGame.Shown("wXLoadingUI"));
     }
 
     [Fact]

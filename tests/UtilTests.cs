@@ -46,9 +46,14 @@ public class UtilTests
         GameObject first = pool.GetObject(prefab, Vector3.one, Quaternion.identity, parent);
         pool.PutObject(first);
         Assert.False(first.activeSelf);
-        GameObject again = pool.GetObject(prefab, new Vector3(2, 0, 0), Quaternion.identity, parent, Space.Self);
+        // Reused or new, an object gets the parent and the position in the space it is asked for.
+        Transform other = new GameObject("other").transform;
+        other.localPosition = new Vector3(5, 0, 0);
+        GameObject again = pool.GetObject(prefab, new Vector3(2, 0, 0), Quaternion.identity, other, Space.Self);
         Assert.Same(first, again);
+        Assert.Same(other, again.transform.parent);
         Assert.Equal(2, again.transform.localPosition.x);
+        Assert.Equal(2, pool.GetObject(prefab, new Vector3(2, 0, 0), Quaternion.identity, other, Space.Self).transform.localPosition.x);
         pool.MaxCount = 0;
         pool.PutObject(again, 1);
         TestGame.Run(0.5f);
@@ -111,6 +116,15 @@ public class UtilTests
         TestGame.Run(2);
         Assert.Equal("1300", TestGame.Text("redpacketText"));
         Assert.Equal(2, game.Calls("requestNet game/egg"));
+        // A failed egg request is tried again two seconds later, and its callback runs once it loads.
+        game.shell.settings.network = false;
+        bool loaded = false;
+        GameMain.GetInstance().SentEggInfo(() => loaded = true);
+        TestGame.Run(1);
+        Assert.Equal(3, game.Calls("requestNet game/egg"));
+        game.shell.settings.network = true;
+        TestGame.Run(2);
+        Assert.True(loaded);
     }
 
     [Fact]
