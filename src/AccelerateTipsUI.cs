@@ -130,7 +130,6 @@ public class AccelerateTipsUI : MonoBehaviour
     public void InitUI(PopupReward popupReward)
     {
         this.popupReward = popupReward;
-        value = 0;
         count++;
         if (AccelerateManager.GetInstance().CurPopup != null)
         {
