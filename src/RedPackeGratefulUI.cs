@@ -56,9 +56,9 @@ public class RedPackeGratefulUI : MonoBehaviour
     }
 
     //弹窗必备接口
-    public void InitData(UIParams cyp)
+    public void InitData(UIParams uiParams)
     {
-        _uiParams = cyp;
+        _uiParams = uiParams;
     }
 
     public void OnClickEnergy()
@@ -69,7 +69,7 @@ public class RedPackeGratefulUI : MonoBehaviour
         {
             animator.enabled = true;
             animator.Play("smashEgg");
-            StartCoroutine("ienumerator");
+            StartCoroutine("SwapEggImg");
         }
         else
         {
@@ -83,8 +83,8 @@ public class RedPackeGratefulUI : MonoBehaviour
         scrollbar.size = (value / 8.0f);
 
         // Restarting the drain on every tap resets its one-second countdown to the latest tap.
-        StopCoroutine("requce");
-        StartCoroutine("requce");
+        StopCoroutine("ReduceEnergy");
+        StartCoroutine("ReduceEnergy");
 
         // Each tap may hit randomValue only once; taps past it without a video reach 8 and close.
         if (value == randomValue)
@@ -201,7 +201,7 @@ public class RedPackeGratefulUI : MonoBehaviour
     /// <summary>
     /// Drains one step per second until empty, then resets both eggs to the intact sprite.
     /// </summary>
-    private IEnumerator requce()
+    private IEnumerator ReduceEnergy()
     {
         while (value > 0)
         {
@@ -212,7 +212,7 @@ public class RedPackeGratefulUI : MonoBehaviour
             animator.enabled = false;
             animator2.enabled = false;
         }
-        StopCoroutine("requce");
+        StopCoroutine("ReduceEnergy");
         eggImg.gameObject.SetActive(true);
         eggImg2.gameObject.SetActive(false);
         eggImg.sprite = goldEggSprite[2];
@@ -224,13 +224,13 @@ public class RedPackeGratefulUI : MonoBehaviour
     /// <summary>
     /// One second after the first tap, the intact egg is swapped for the second egg image.
     /// </summary>
-    IEnumerator ienumerator()
+    IEnumerator SwapEggImg()
     {
         yield return new WaitForSeconds(1);
         eggImg.gameObject.SetActive(false);
         animator.enabled = false;
         eggImg2.gameObject.SetActive(true);
         animator.enabled = true;
-        StopCoroutine("ienumerator");
+        StopCoroutine("SwapEggImg");
     }
 }
