@@ -39,13 +39,13 @@ public class ObjectPool : MonoBehaviour
         if (pool[go.name].Count == 0)
         {
             // New instances get the parent and, like reused ones, take position in the given space.
-            GameObject ogj = GameObject.Instantiate(go, position, rotation, parent);
-            ogj.name = go.name;
+            GameObject newObj = GameObject.Instantiate(go, position, rotation, parent);
+            newObj.name = go.name;
             if (space == Space.Self)
             {
-                ogj.transform.localPosition = position;
+                newObj.transform.localPosition = position;
             }
-            return ogj;
+            return newObj;
         }
 
         GameObject obj = pool[go.name].Dequeue();
@@ -62,7 +62,7 @@ public class ObjectPool : MonoBehaviour
         
         obj.transform.rotation = rotation;
 
-        return obj; ;
+        return obj;
     }
     //释放性能 回收
     public void PutObject(GameObject go, float t = 0)
@@ -89,10 +89,10 @@ public class ObjectPool : MonoBehaviour
         // A number of 0 or less creates nothing, but the queue is still created.
         for (int i = 0; i < number; i++)
         {
-            GameObject ogj = GameObject.Instantiate(go, parent);
-            ogj.name = go.name;
-            ogj.SetActive(false);
-            pool[go.name].Enqueue(ogj);
+            GameObject newObj = GameObject.Instantiate(go, parent);
+            newObj.name = go.name;
+            newObj.SetActive(false);
+            pool[go.name].Enqueue(newObj);
         }
     }
 }
