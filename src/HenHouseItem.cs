@@ -13,7 +13,7 @@ public class HenHouseItem : MonoBehaviour
     public Button stateBtn;
     public Text moneyText;
 
-    private int HouseisComplete;
+    private int houseState;
 
     public Sprite[] stateSp;
 
@@ -27,15 +27,15 @@ public class HenHouseItem : MonoBehaviour
     {
         // State 0 is not finished, 1 is finished and claimable, 2 is already claimed; other values
         // do nothing.
-        if (HouseisComplete == 0)
+        if (houseState == 0)
         {
             Debug.Log("未完成");
         }
-        else if (HouseisComplete == 1)
+        else if (houseState == 1)
         {
             Debug.Log("完成 领取奖励");
         }
-        else if (HouseisComplete == 2)
+        else if (houseState == 2)
         {
             Debug.Log("已领取");
         }
@@ -51,7 +51,7 @@ public class HenHouseItem : MonoBehaviour
         scrollBarText.text = henHouseInfo.completePress + "/" + henHouseInfo.condition;
         moneyText.text = string.Format("{0}元", henHouseInfo.money);
 
-        HouseisComplete = henHouseInfo.state;
+        houseState = henHouseInfo.state;
         // stateSp must hold at least three sprites, indexed by state 0 to 2; other states keep the
         // previous sprite.
         if (henHouseInfo.state == 0)

@@ -30,21 +30,21 @@ public class HenHouseUI : MonoBehaviour
     {
         // Hiding every pooled item first means items beyond the current data count stay hidden.
         HideHenHouseItem();
-        List<HenHouseInfo> henHousess = HenHouseManager.GetInstance().henHouses;
-        for (int i = 0; i < henHousess.Count; i++)
+        List<HenHouseInfo> henHouses = HenHouseManager.GetInstance().henHouses;
+        for (int i = 0; i < henHouses.Count; i++)
         {
             // Instantiate only when the pool has fewer items than rows; otherwise reactivate and
             // refill the existing one.
             if ((i + 1) > henHouseList.Count)
             {
                 HenHouseItem item = Instantiate(henHouseItem, parent);
-                item.InitUI(henHousess[i]);
+                item.InitUI(henHouses[i]);
                 henHouseList.Add(item);
             }
             else
             {
                 henHouseList[i].gameObject.SetActive(true);
-                henHouseList[i].InitUI(henHousess[i]);
+                henHouseList[i].InitUI(henHouses[i]);
             }
         }
     }
