@@ -68,19 +68,19 @@ public class ReceiveCompleteUI : MonoBehaviour
         GameCtrl.GetInstance().CloseReceiveCompleteUI();
     }
 
-    public void Init(string jo, bool isSpecial)
+    public void Init(string price, bool isSpecial)
     {
-        price = jo;
+        this.price = price;
         SpecialSet(isSpecial);
     }
 
     /// <summary>
     /// This overload sets fixed display values; the price it is given is what confirm adds.
     /// </summary>
-    public void Init(string jo)
+    public void Init(string price)
     {
         Debug.Log(2222);
-        price = jo;
+        this.price = price;
 
         textReceiveNum.text = 50.ToString();
 
