@@ -266,7 +266,7 @@ public class ReceiveUI : MonoBehaviour
             case "coin": return ReceiveType.Coin;
             case "barrel": return ReceiveType.Barrel;
         }
-        throw new Exception(string.Format("Unsupported reward type."));
+        throw new Exception("Unsupported reward type.");
     }
 
     public enum ReceiveType
