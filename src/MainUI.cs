@@ -458,8 +458,8 @@ public class MainUI : MonoBehaviour
         LeanTween.delayedCall(receiveSlider.gameObject, 5f, () => {
             receiveSlider.gameObject.SetActive(false);
         });
-        LeanTween.scale(receiveBtn.gameObject, (new Vector3(1, 1, 1)) * 1.2f, 0.05f).setOnComplete(() => {
-            LeanTween.scale(receiveBtn.gameObject, new Vector3(1, 1, 1), 0.1f).setOnComplete(() => {
+        LeanTween.scale(receiveBtn.gameObject, Vector3.one * 1.2f, 0.05f).setOnComplete(() => {
+            LeanTween.scale(receiveBtn.gameObject, Vector3.one, 0.1f).setOnComplete(() => {
 
             });
         });
@@ -567,8 +567,8 @@ public class MainUI : MonoBehaviour
             LeanTween.delayedCall(manualaccelerateslider.gameObject, 5f, () => {
                 manualaccelerateslider.gameObject.SetActive(false);
             });
-            LeanTween.scale(accelerateBtn.gameObject, (new Vector3(1, 1, 1)) * 1.2f, 0.05f).setOnComplete(() => {
-                LeanTween.scale(accelerateBtn.gameObject, new Vector3(1, 1, 1), 0.1f).setOnComplete(() => {
+            LeanTween.scale(accelerateBtn.gameObject, Vector3.one * 1.2f, 0.05f).setOnComplete(() => {
+                LeanTween.scale(accelerateBtn.gameObject, Vector3.one, 0.1f).setOnComplete(() => {
 
                 });
             });
@@ -620,7 +620,7 @@ public class MainUI : MonoBehaviour
     /// </summary>
     private void MoveEnergySlider()
     {
-        energyFlyObj.transform.localPosition = new Vector3(370.5f, -536.8f, 0);
+        energyFlyObj.transform.localPosition = energyFlyObjPos;
         var flyPos = energyFlyObj.transform.position;
         var orginscale = energyFlyObj.transform.localScale;
         EffectsManager.GetInstance().MoveToAccelerateSlider(orginscale,
@@ -639,7 +639,7 @@ public class MainUI : MonoBehaviour
     public void MoveEnergySlider(int acceleTime)
     {
         accelerateTime = acceleTime;
-        energyFlyObj.transform.localPosition = new Vector3(370.5f, -536.8f, 0);
+        energyFlyObj.transform.localPosition = energyFlyObjPos;
         var flyPos = energyFlyObj.transform.position;
         var orginscale = energyFlyObj.transform.localScale;
         EffectsManager.GetInstance().MoveToAccelerateSlider(orginscale,
