@@ -70,7 +70,7 @@ public class AccelerateTipsUI : MonoBehaviour
                     break;
 
                 case EnumClass.ManualAccelerateTipsType.LayingProgress:
-                    int result = Mathf.RoundToInt((float)GameMain.GetInstance().GetGameData().config.egg_grow_time / AccelerateManager.GetInstance().manual_add_energy_total_value) * 2;
+                    int result = Mathf.RoundToInt(GameMain.GetInstance().GetGameData().config.egg_grow_time / AccelerateManager.GetInstance().manual_add_energy_total_value) * 2;
                     GameMain.GetInstance().GetGameData().config.egg_now_grow_time -= result;
                     if (GameMain.GetInstance().GetGameData().config.egg_now_grow_time > 0)
                     {

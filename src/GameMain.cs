@@ -601,7 +601,7 @@ public class GameMain : MonoBehaviour
         LeanTween.cancel(tempText.gameObject);
         LeanTween.value(tempText.gameObject, (f) =>
         {
-            tempText.text = (((int)f)).ToString() + unitStr;
+            tempText.text = ((int)f).ToString() + unitStr;
             // Re-checks the withdraw hint every frame, because the 3000 threshold can be crossed
             // part way through the count-up.
             GuideWithDrawBtn();

@@ -293,7 +293,7 @@ public class MainUI : MonoBehaviour
         accelerateIntervalText.text = Constant.FormatTime(accelerateIntervalTime);
         // The mask shrinks with the remaining time, e.g. 30 of 60 seconds left gives a fillAmount
         // of 0.5.
-        accelerateIntervalMask.fillAmount = (float)accelerateIntervalTime / (float)AccelerateManager.GetInstance().manual_add_energy_interval_time;
+        accelerateIntervalMask.fillAmount = (float)accelerateIntervalTime / AccelerateManager.GetInstance().manual_add_energy_interval_time;
         if (accelerateIntervalTime <= 0)
         {
           
@@ -408,7 +408,7 @@ public class MainUI : MonoBehaviour
     {
         onLineRewardIntervalTime--;
         // The mask fill is the share of the interval still left, e.g. 45 of 90 seconds gives 0.5.
-        onlineRewardIntervalMask.fillAmount = (float)onLineRewardIntervalTime / (float)gameData.gameConfig.online_config.interval;
+        onlineRewardIntervalMask.fillAmount = (float)onLineRewardIntervalTime / gameData.gameConfig.online_config.interval;
         onlineRewardIntervalText.text = Constant.FormatTime(onLineRewardIntervalTime);
         if (onLineRewardIntervalTime <= 0)
         {
@@ -591,7 +591,7 @@ public class MainUI : MonoBehaviour
                 {
                     // Each full bar removes grow time divided by the total energy value, e.g. 600
                     // seconds over 10 gives 60 seconds.
-                    accelerateTime = Mathf.RoundToInt((float)gameData.config.egg_grow_time / (float)AccelerateManager.GetInstance().manual_add_energy_total_value);
+                    accelerateTime = Mathf.RoundToInt(gameData.config.egg_grow_time / AccelerateManager.GetInstance().manual_add_energy_total_value);
                     gameData.config.egg_now_grow_time -= accelerateTime;
                     AccelerateManager.GetInstance().SentMsg(accelerateTime);
                     GameCtrl.GetInstance().accelerateUI.RefreshGrowTime();
