@@ -129,7 +129,6 @@ public class GameMain : MonoBehaviour
         mainCanvas = GameObject.Find("MainCanvas").GetComponent<Canvas>();
         gameMenu = mainCanvas.transform.Find("MainUIGroup/GameMenu").gameObject;
         isApprove = false;
-        Transform skyPosTran = mainCanvas.transform.Find("MainUIGroup/GameMenu/eggArray");
         isLogin = true;
         GetComponent<GameCtrl>().Init();
         AccelerateManager.GetInstance();
@@ -958,8 +957,8 @@ public class GameMain : MonoBehaviour
         accelerateLayEggObj.SetActive(isShow);
     }
 
-    private float quitTime = 2;
-    private float ON_QUIT_TIME = 2;
+    private float quitTime = ON_QUIT_TIME;
+    private const float ON_QUIT_TIME = 2;
     // Update is called once per frame
     void Update()
     {
