@@ -221,14 +221,14 @@ public class AccelerateManager
 
     public void InitPopup()
     {
-        List<int> ts = new List<int>();
+        List<int> weights = new List<int>();
         if(CurPopupReward != null)
         {
             for (int i = 0; i < CurPopupReward.popups.Count; i++)
             {
-                ts.Add(CurPopupReward.popups[i].probability);
+                weights.Add(CurPopupReward.popups[i].probability);
             }
-            int idx = Constant.GetIndex(ts);
+            int idx = Constant.GetIndex(weights);
 
             curPopup = CurPopupReward.popups[idx];
         }
